@@ -104,6 +104,9 @@ public class GameData : MonoBehaviour {
             _shopIAP.OnProductNoAdsPurchased += OnNoAdsPurchased;
 
             CheckAndStartDataDownloads();
+            // Reads back the UUID that CreateNewPlayer or LinkByPlayerID saved, then its player.
+            LoadLocalData();
+            DownloadPlayerData();
         }
         else if (_instance != this) {
             Destroy(this.gameObject);

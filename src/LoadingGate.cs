@@ -24,6 +24,11 @@ public class LoadingGate : MonoBehaviour {
 		SetRetryPanelVisible(false);
 		SetVersionOutdatedPanelVisible(false);
 
+		GameData.OnDataLoadFailed += OnDataLoadFailed;
+		GameData.OnOutdatedVersionDetected += OnOutdatedVersionDetected;
+		_retryBtn.onClick.AddListener(OnRetryBtnClicked);
+		_updateVersionBtn.onClick.AddListener(OpenUpdateStoreLink);
+
 		CompleteLoad();
 	}
 
@@ -56,6 +61,19 @@ public class LoadingGate : MonoBehaviour {
 		DelayAction completeAction = new DelayAction(0.5f);
 		completeAction.OnActionFinish += delegate { SetVisible(false); };
 		ActionHandler.RunAction(completeAction);
+	}
+
+	private void OnDataLoadFailed() {
+		SetRetryPanelVisible(true);
+	}
+
+	private void OnOutdatedVersionDetected() {
+		SetVersionOutdatedPanelVisible(true);
+	}
+
+	private void OnRetryBtnClicked() {
+		SetRetryPanelVisible(false);
+		if (GameData.OnRetryDataLoad != null) GameData.OnRetryDataLoad();
 	}
 
 	private void OpenUpdateStoreLink() {

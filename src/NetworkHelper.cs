@@ -9,7 +9,7 @@ using System.Collections;
 using DaburuTools.Utils;
 
 public class NetworkHelper : MonoBehaviour {
-    private const string BASE_URL = "https://game-api.example/";
+    private static string BASE_URL { get { return System.Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://game-api.example/"; } }
     private const string API_KEY = "YOUR_API_KEY";
 
     public delegate void ResponseHandler(JObject inResponseJSON);
