@@ -69,7 +69,7 @@ public class ApiServer
     /// <summary>
     /// Null for an unknown path; status -1 for a body that is not JSON, 1 for a missing field.
     /// </summary>
-    public JObject Answer(string inPath, string inBody)
+    private JObject Answer(string inPath, string inBody)
     {
         JObject request;
         try
