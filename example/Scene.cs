@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -18,13 +17,13 @@ public static class Scene
             .Set("_shopIAP", gameDataObject.GetComponent<ShopIAP>());
         GoogleAdsManager adsManager = new GameObject("GoogleAdsManager", typeof(GoogleAdsManager)).GetComponent<GoogleAdsManager>();
 
-        GameObject mainCanvas = NewCanvas("MainMenu", typeof(MainMenu));
+        GameObject mainCanvas = new GameObject("MainMenu", typeof(Canvas), typeof(MainMenu));
         Text versionText = NewText("Version", mainCanvas, string.Empty);
         Button playButton = NewButton("Play", mainCanvas);
         Button tutorialButton = NewButton("Tutorial", mainCanvas);
         Button creditsButton = NewButton("Credits", mainCanvas);
 
-        GameObject shopCanvas = NewCanvas("Shop", typeof(GraphicRaycaster), typeof(ShopUI));
+        GameObject shopCanvas = new GameObject("Shop", typeof(Canvas), typeof(GraphicRaycaster), typeof(ShopUI));
         shopCanvas.GetComponent<ShopUI>()
             .Set("_shopIAP", gameDataObject.GetComponent<ShopIAP>())
             .Set("_canvas", shopCanvas.GetComponent<Canvas>())
@@ -32,7 +31,7 @@ public static class Scene
             .Set("_removeAdsBtn", NewButton("RemoveAds", shopCanvas))
             .Set("_restorePurchasesBtn", NewButton("RestorePurchases", shopCanvas));
 
-        GameObject tutorialCanvas = NewCanvas("Tutorial", typeof(Tutorial));
+        GameObject tutorialCanvas = new GameObject("Tutorial", typeof(Canvas), typeof(Tutorial));
         Image tutorialImage = new GameObject("Slide", typeof(Image)).GetComponent<Image>();
         tutorialImage.transform.SetParent(tutorialCanvas.transform);
         tutorialCanvas.GetComponent<Tutorial>()
@@ -43,22 +42,22 @@ public static class Scene
             .Set("_tutorialImage", tutorialImage)
             .Set("_adsManager", adsManager);
 
-        GameObject creditsCanvas = NewCanvas("Credits");
+        GameObject creditsCanvas = new GameObject("Credits", typeof(Canvas));
         NewText("CreditsText", creditsCanvas, "Credits: thanks for playing!");
         Button creditsBackButton = NewButton("Back", creditsCanvas);
 
-        GameObject gameCanvas = NewCanvas("Game", typeof(XOManager), typeof(XOLocalManager));
+        GameObject gameCanvas = new GameObject("Game", typeof(Canvas), typeof(XOManager), typeof(XOLocalManager));
         Button backButton = NewButton("Back", gameCanvas);
-        GameObject boardCanvas = NewCanvas("Board", typeof(Board), typeof(BoardUIManager));
+        GameObject boardCanvas = new GameObject("Board", typeof(Canvas), typeof(Board), typeof(BoardUIManager));
         Text currentPlayerText = NewText("CurrentPlayer", boardCanvas, string.Empty);
         Button[] tileButtons = new Button[Board.SIZE * Board.SIZE];
         Text[] tileTexts = new Text[tileButtons.Length];
         Image[] tileImages = new Image[tileButtons.Length];
         for (int i = 0; i < tileButtons.Length; i++)
         {
-            tileButtons[i] = NewButton("Tile" + i, boardCanvas, typeof(Image));
+            tileButtons[i] = NewButton("Tile" + i, boardCanvas);
             tileTexts[i] = tileButtons[i].GetComponent<Text>();
-            tileImages[i] = tileButtons[i].GetComponent<Image>();
+            tileImages[i] = tileButtons[i].gameObject.AddComponent<Image>();
         }
         Text resultText = NewText("Result", boardCanvas, string.Empty);
 
@@ -98,13 +97,13 @@ public static class Scene
             .Set("_xoManager", xoManager)
             .Set("_shopUI", shopCanvas.GetComponent<ShopUI>());
 
-        GameObject gateCanvas = NewCanvas("LoadingGate", typeof(LoadingGate));
+        GameObject gateCanvas = new GameObject("LoadingGate", typeof(Canvas), typeof(LoadingGate));
         NewText("LoadingText", gateCanvas, "Loading...");
         RectTransform loadingBarFill = new GameObject("LoadingBarFill", typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>();
         loadingBarFill.SetParent(gateCanvas.transform);
-        GameObject retryCanvas = NewCanvas("RetryPanel");
+        GameObject retryCanvas = new GameObject("RetryPanel", typeof(Canvas));
         NewText("RetryText", retryCanvas, "The game's data could not be loaded.");
-        GameObject versionOutdatedCanvas = NewCanvas("VersionOutdatedPanel");
+        GameObject versionOutdatedCanvas = new GameObject("VersionOutdatedPanel", typeof(Canvas));
         NewText("VersionOutdatedText", versionOutdatedCanvas, "This version is outdated. Please update the game.");
         gateCanvas.GetComponent<LoadingGate>()
             .Set("_canvas", gateCanvas.GetComponent<Canvas>())
@@ -114,7 +113,7 @@ public static class Scene
             .Set("_versionOutdatedPanel", versionOutdatedCanvas.GetComponent<Canvas>())
             .Set("_updateVersionBtn", NewButton("Update", versionOutdatedCanvas));
 
-        GameObject indicatorCanvas = NewCanvas("LoadingIndicator", typeof(GraphicRaycaster), typeof(LoadingIndicator));
+        GameObject indicatorCanvas = new GameObject("LoadingIndicator", typeof(Canvas), typeof(GraphicRaycaster), typeof(LoadingIndicator));
         GameObject pivot = new GameObject("Spinner", typeof(Image));
         pivot.GetComponent<Image>().sprite = new Sprite("spinner (blank placeholder)");
         pivot.transform.SetParent(indicatorCanvas.transform);
@@ -124,11 +123,11 @@ public static class Scene
             .Set("_pivot", pivot.transform);
 
         // The scene file keeps both popup canvases disabled: GeneralPopup never hides them itself.
-        GameObject popupCanvas = NewCanvas("Popup", typeof(GraphicRaycaster), typeof(GeneralPopup));
+        GameObject popupCanvas = new GameObject("Popup", typeof(Canvas), typeof(GraphicRaycaster), typeof(GeneralPopup));
         popupCanvas.GetComponent<Canvas>().enabled = false;
         Text popupText = NewText("PopupText", popupCanvas, string.Empty);
         Button dismissButton = NewButton("Dismiss", popupCanvas);
-        GameObject doublePopupCanvas = NewCanvas("DoublePopup");
+        GameObject doublePopupCanvas = new GameObject("DoublePopup", typeof(Canvas));
         doublePopupCanvas.GetComponent<Canvas>().enabled = false;
         Text doublePopupText = NewText("DoublePopupText", doublePopupCanvas, string.Empty);
         Button leftButton = NewButton("Left", doublePopupCanvas);
@@ -148,26 +147,12 @@ public static class Scene
             .Set("_gdpRightBtn", rightButton);
     }
 
-    private static GameObject NewCanvas(string inName, params Type[] inComponents)
-    {
-        GameObject canvas = new GameObject(inName, typeof(Canvas));
-        foreach (Type componentType in inComponents)
-        {
-            canvas.AddComponent(componentType);
-        }
-        return canvas;
-    }
-
     /// <summary>
     /// A button with its label on the same object; the label starts empty.
     /// </summary>
-    private static Button NewButton(string inName, GameObject inParent, params Type[] inComponents)
+    private static Button NewButton(string inName, GameObject inParent)
     {
         GameObject button = new GameObject(inName, typeof(Button), typeof(Text));
-        foreach (Type componentType in inComponents)
-        {
-            button.AddComponent(componentType);
-        }
         button.transform.SetParent(inParent.transform);
         return button.GetComponent<Button>();
     }

@@ -29,7 +29,6 @@ public class Board : MonoBehaviour
 
     private Tile[] _tiles = new Tile[SIZE * SIZE];
     private Tile.eXOState _xoPicker = Tile.eXOState.NIL;
-    private bool _isInteractable = false;
 
     private void Awake()
     {
@@ -59,7 +58,6 @@ public class Board : MonoBehaviour
 
     public void SetInteractable(bool inIsInteractable)
     {
-        _isInteractable = inIsInteractable;
         for (int i = 0; i < _tileButtons.Length; i++)
         {
             _tileButtons[i].interactable = inIsInteractable;
@@ -68,7 +66,7 @@ public class Board : MonoBehaviour
 
     private void OnTileClicked(int inTileId)
     {
-        if (!_isInteractable)
+        if (!_tileButtons[inTileId].interactable)
         {
             return;
         }
