@@ -66,11 +66,6 @@ public class Board : MonoBehaviour
 
     private void OnTileClicked(int inTileId)
     {
-        if (!_tileButtons[inTileId].interactable)
-        {
-            return;
-        }
-
         if (_tiles[inTileId].XOState != Tile.eXOState.NIL)
         {
             Debug.Log("Tile " + inTileId + " already holds a mark.");
