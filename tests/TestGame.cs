@@ -59,7 +59,7 @@ public sealed class TestGame : IDisposable
 
     public static T Find<T>() where T : UnityEngine.Component
     {
-        return UnityEngine.Object.FindObjectOfType<T>();
+        return Engine.FindObjectOfType<T>();
     }
 
     public static void Type(params string[] inLines)

@@ -221,7 +221,8 @@ namespace UnityStandIn
             _objects.Remove(inObject);
         }
 
-        internal static T FindObjectOfType<T>() where T : Component
+        /// <summary>The first component of that type on a live object, for a test to look into.</summary>
+        public static T FindObjectOfType<T>() where T : Component
         {
             foreach (GameObject gameObject in _objects)
             {

@@ -24,11 +24,6 @@ namespace UnityEngine
         {
             // The stand-in runs one scene and never unloads it, so every object already survives.
         }
-
-        public static T FindObjectOfType<T>() where T : Component
-        {
-            return Engine.FindObjectOfType<T>();
-        }
     }
 
     public sealed class GameObject : Object
