@@ -127,7 +127,7 @@ public static class Scene
         popupCanvas.GetComponent<Canvas>().enabled = false;
         Text popupText = NewText("PopupText", popupCanvas, string.Empty);
         Button dismissButton = NewButton("Dismiss", popupCanvas);
-        GameObject doublePopupCanvas = new GameObject("DoublePopup", typeof(Canvas));
+        GameObject doublePopupCanvas = new GameObject("DoublePopup", typeof(Canvas), typeof(GraphicRaycaster));
         doublePopupCanvas.GetComponent<Canvas>().enabled = false;
         Text doublePopupText = NewText("DoublePopupText", doublePopupCanvas, string.Empty);
         Button leftButton = NewButton("Left", doublePopupCanvas);
@@ -139,7 +139,7 @@ public static class Scene
             .Set("_generalPopupDismissBtn", dismissButton)
             .Set("_generalPopupDismissText", dismissButton.GetComponent<Text>())
             .Set("_gdpCanvas", doublePopupCanvas.GetComponent<Canvas>())
-            .Set("_gdpRaycaster", doublePopupCanvas.GetComponent<Canvas>())
+            .Set("_gdpRaycaster", doublePopupCanvas.GetComponent<GraphicRaycaster>())
             .Set("_gdpText", doublePopupText)
             .Set("_gdpLeftBtnText", leftButton.GetComponent<Text>())
             .Set("_gdpRightBtnText", rightButton.GetComponent<Text>())

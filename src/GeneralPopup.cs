@@ -23,6 +23,7 @@ public class GeneralPopup : MonoBehaviour
         else if(_instance != this)
         {
             Destroy(_instance.gameObject);
+            _instance = this;
         }
     }
 
@@ -47,7 +48,7 @@ public class GeneralPopup : MonoBehaviour
     [SerializeField] private Text _generalPopupDismissText;
     
     [SerializeField] private Canvas _gdpCanvas;
-    [SerializeField] private Canvas _gdpRaycaster;
+    [SerializeField] private GraphicRaycaster _gdpRaycaster;
     [SerializeField] private Text _gdpText;
     
     [SerializeField] private Text _gdpLeftBtnText;
@@ -69,7 +70,7 @@ public class GeneralPopup : MonoBehaviour
         // is logged and dropped, never queued.
         if (_instance._generalPopupCanvas.enabled)
         {
-            Debug.LogWarning($"There is already a popup active: {_instance._generalPopupText}\nFailed to set text: {inText}");
+            Debug.LogWarning($"There is already a popup active: {_instance._generalPopupText.text}\nFailed to set text: {inText}");
             return;
         }
 
@@ -87,15 +88,14 @@ public class GeneralPopup : MonoBehaviour
         
         // Listeners from an earlier popup are cleared so they cannot fire again on this dismiss.
         _instance._generalPopupDismissBtn.onClick.RemoveAllListeners();
+        // Close is registered before the caller's action, so the popup is already hidden when that
+        // action runs and the action can open a new popup.
+        _instance._generalPopupDismissBtn.onClick.AddListener(_instance.ClosePopup);
         
         if (inOnDismiss != null)
         {
-            // The caller's action runs before ClosePopup, so a Popup call made from inside it is
-            // refused, because the canvas is still enabled.
             _instance._generalPopupDismissBtn.onClick.AddListener(delegate { inOnDismiss(); });
         }
-        
-        _instance._generalPopupDismissBtn.onClick.AddListener(_instance.ClosePopup);
     }
 
     private void ClosePopup()
@@ -113,7 +113,7 @@ public class GeneralPopup : MonoBehaviour
     {
         if (_instance._gdpCanvas.enabled)
         {
-            Debug.LogWarning($"There is already a double popup active{_instance._gdpText}\nFailed to set text: {inText}");
+            Debug.LogWarning($"There is already a double popup active{_instance._gdpText.text}\nFailed to set text: {inText}");
             return;
         }
 
@@ -140,13 +140,12 @@ public class GeneralPopup : MonoBehaviour
         
         _instance._gdpRightBtnText.text = inRightButtonText;
         _instance._gdpRightBtn.onClick.RemoveAllListeners();
+        _instance._gdpRightBtn.onClick.AddListener(_instance.CloseDoublePopup);
 
         if (inOnRightDismiss != null)
         {
             _instance._gdpRightBtn.onClick.AddListener(delegate { inOnRightDismiss(); });
         }
-        
-        _instance._gdpRightBtn.onClick.AddListener(_instance.CloseDoublePopup);
     }
 
     private void CloseDoublePopup()

@@ -134,6 +134,15 @@ public class ScreenJobsTests
             TestGame.Type("Dismiss");
             Assert.Equal(1, dismissed);
             Assert.DoesNotContain("Popup ==", TestGame.Screen);
+
+            // A dismiss action may open the next popup, and a popup from a newly loaded scene takes over.
+            GeneralPopup.Popup("Saved.", "OK", delegate { GeneralPopup.Popup("Next", "OK"); });
+            TestGame.Type("Dismiss");
+            Assert.Contains("== Popup ==\n  Next\n", TestGame.Screen);
+            Scene.Build();
+            Engine.RunUntilSettled();
+            GeneralPopup.Popup("New scene", "OK");
+            Assert.Contains("== Popup ==\n  New scene\n", TestGame.Screen);
         }
     }
 
@@ -152,6 +161,10 @@ public class ScreenJobsTests
             TestGame.Type("Right");
             Assert.Equal("left right", clicked);
             Assert.DoesNotContain("DoublePopup ==", TestGame.Screen);
+
+            GeneralPopup.DoublePopup("Leave?", "No", "Yes", null, delegate { GeneralPopup.DoublePopup("Sure?", "No", "Yes"); });
+            TestGame.Type("Right");
+            Assert.Contains("== DoublePopup ==\n  Sure?\n", TestGame.Screen);
         }
     }
 
