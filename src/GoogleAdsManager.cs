@@ -36,6 +36,8 @@ public class GoogleAdsManager : MonoBehaviour {
 	private void OnDestroy() {
 		if (_instance == this) {
 			_instance = null;
+			GameData.OnAllDataLoaded -= Initialize;
+			GameData.OnNoAdsValChanged -= OnNoAdsValChanged;
 
 			// Only the surviving instance tears down the banner; a destroyed duplicate never
 			// created one.

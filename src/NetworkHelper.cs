@@ -79,6 +79,7 @@ public class NetworkHelper : MonoBehaviour {
             // through untouched.
             responseJSON = TryParseResponseJSON(webRequest.downloadHandler.text);
         }
+        webRequest.Dispose();
 
         // Null handlers are skipped, so callers may pass null for a callback they don't need; an
         // empty list just drops the reply.

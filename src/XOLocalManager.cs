@@ -225,6 +225,7 @@ public class XOLocalManager : MonoBehaviour
 
         ePlayer currentPlayer = ePlayer.PLAYERONE;
         int placeCounter = 0;
+        bool isGameWon = false;
         while(_actionQueue.Count > 0)
         {
             XOActionInfo currentAction = _actionQueue.Dequeue();
@@ -285,6 +286,7 @@ public class XOLocalManager : MonoBehaviour
 
                 case XOActionInfo.ACTION_TYPE.Win:
                     _board.SetInteractable(false);
+                    isGameWon = true;
                     break;
             }
 
@@ -293,6 +295,7 @@ public class XOLocalManager : MonoBehaviour
         }
 
         _isLoadingBoard = false;
-        _board.SetInteractable(true);
+        // A replayed win leaves the board locked, as in live play.
+        _board.SetInteractable(!isGameWon);
     }
 }

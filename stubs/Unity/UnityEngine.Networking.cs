@@ -37,7 +37,7 @@ namespace UnityEngine.Networking
         internal override bool keepWaiting { get { return !_task.IsCompleted; } }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient _client = new HttpClient();
 
@@ -61,6 +61,15 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string inName, string inValue)
         {
             _headers[inName] = inValue;
+        }
+
+        /// <summary>
+        /// Lets go of the handlers, as Unity does with their native buffers.
+        /// </summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
