@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>The local game's rules that job 2 rests on: lines, captures, wins, stalemates, refusals.</summary>
+/// <summary>The local game's rules: lines, captures, wins, stalemates, refusals.</summary>
 public class BoardRulesTests
 {
     private static string Tile(int inTileId)

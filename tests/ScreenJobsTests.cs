@@ -6,7 +6,7 @@ using UnityEngine.Purchasing;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>Jobs 1 to 6, 12 and 13: the player's jobs through the screen of the started game.</summary>
+/// <summary>The player's jobs through the screen of the started game.</summary>
 public class ScreenJobsTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Jobs 7 to 11, and the ads banner's part of jobs 3 and 6, against the API server stand-in.</summary>
+/// <summary>The data load, the ads banner and the API calls, against the API server stand-in.</summary>
 public class ServerJobsTests
 {
     [Fact]
