@@ -703,9 +703,9 @@ public class GameData : MonoBehaviour {
         _instance._networkHelper.SendCreateNewMatchRequest(inXuuid, inOuuid, inInitHistory, inResponseHandlers);
 
         // The analytics event is sent right after the request is issued, whatever the result.
-        Dictionary<string, object> upgradePrefab = new Dictionary<string, object>();
-        upgradePrefab.Add("uuid", GameData.PlayerUUID);
-        UnityEngine.Analytics.Analytics.CustomEvent("CREATE_ONLINE_MATCH", upgradePrefab);
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("uuid", GameData.PlayerUUID);
+        UnityEngine.Analytics.Analytics.CustomEvent("CREATE_ONLINE_MATCH", eventData);
     }
 
     public static void RetrieveMatch(string inMatchUUID, params NetworkHelper.ResponseHandler[] inResponseHandlers)

@@ -155,15 +155,15 @@ public class XOLocalManager : MonoBehaviour
     /// </summary>
     private int HandleStalemate(ref XOEventPlaceInfo inXopi, ePlayer nextPlayerToPlace)
     {
-        ePlayer playerWithLeastTiles = ePlayer.PLAYERONE;
+        ePlayer playerNotOnTurn = ePlayer.PLAYERONE;
 
         if(_currentPlayerTurn == ePlayer.PLAYERONE)
         {
-            playerWithLeastTiles = ePlayer.PLAYERTWO;
+            playerNotOnTurn = ePlayer.PLAYERTWO;
         }
 
         // Delete one tile of player who didn't place to prevent stalemate
-        List<int> playerXOList = _board.GetPlayerXOList(playerWithLeastTiles);
+        List<int> playerXOList = _board.GetPlayerXOList(playerNotOnTurn);
         int randomIndex = Random.Range(0, playerXOList.Count);
 
         int tileToDestroy = playerXOList[randomIndex];
@@ -217,18 +217,18 @@ public class XOLocalManager : MonoBehaviour
         _board.ClearBoard();
 
         // Takes a snapshot of the history at start, so actions added later are not replayed.
-        Queue<XOActionInfo> _actionQueue = new Queue<XOActionInfo>();
+        Queue<XOActionInfo> actionQueue = new Queue<XOActionInfo>();
         for (int i = 0; i < _actionHistory.Count; i++)
         {
-            _actionQueue.Enqueue(_actionHistory[i]);
+            actionQueue.Enqueue(_actionHistory[i]);
         }
 
         ePlayer currentPlayer = ePlayer.PLAYERONE;
         int placeCounter = 0;
         bool isGameWon = false;
-        while(_actionQueue.Count > 0)
+        while(actionQueue.Count > 0)
         {
-            XOActionInfo currentAction = _actionQueue.Dequeue();
+            XOActionInfo currentAction = actionQueue.Dequeue();
             Board.Tile.eXOState playerXOState = Board.Tile.eXOState.NIL;
             XOEventPlaceInfo xopi = new XOEventPlaceInfo();
 
