@@ -164,19 +164,20 @@ public class ApiServer
                 string history = (string)Need(inRequest, "history");
                 if (xuuid == ouuid) return Status(810);
                 if (!_players.ContainsKey(xuuid) || !_players.ContainsKey(ouuid)) return Status(814);
-                if (_matches.ContainsKey(xuuid + ouuid)) return Status(820);
+                matchUUID = xuuid + ouuid;
+                if (_matches.ContainsKey(matchUUID)) return Status(820);
                 match = new JObject
                 {
-                    ["match-uuid"] = xuuid + ouuid,
+                    ["match-uuid"] = matchUUID,
                     ["last-update"] = DateTime.UtcNow.ToString("o"),
                     ["xuuid"] = xuuid,
                     ["ouuid"] = ouuid,
                     ["history"] = history,
                     ["state"] = string.Empty,
                 };
-                _matches[xuuid + ouuid] = match;
-                ListAdd(_players[xuuid], "match-list", xuuid + ouuid);
-                ListAdd(_players[ouuid], "match-list", xuuid + ouuid);
+                _matches[matchUUID] = match;
+                ListAdd(_players[xuuid], "match-list", matchUUID);
+                ListAdd(_players[ouuid], "match-list", matchUUID);
                 return Ok(match);
 
             case "match/retrieve_match":
