@@ -11,7 +11,7 @@ public class BoardRulesTests
     }
 
     [Fact]
-    public void AMarkThatCompletesTwoLinesCapturesBothAndWinsAtOnce()
+    public void AMarkThatCompletesTwoLinesCapturesBothAndWinsAtOnceThenTheBoardRefusesClicksUntilANewGame()
     {
         using (new TestGame())
         {
@@ -23,6 +23,14 @@ public class BoardRulesTests
             }
             Assert.Equal("O --", Tile(4));
             Assert.Contains("Player 1 wins!", TestGame.Screen);
+
+            TestGame.Type("Tile4");
+            Assert.Equal("O --", Tile(4));
+
+            TestGame.Type("Back", "Play");
+            Assert.Equal(". --", Tile(0));
+            Assert.DoesNotContain("wins", TestGame.Screen);
+            Assert.Contains("Player 1's turn (X)", TestGame.Screen);
         }
     }
 
@@ -73,22 +81,6 @@ public class BoardRulesTests
             Assert.Equal("X --", Tile(0));
             Assert.Equal("X --", Tile(1));
             Assert.Contains("Player 2's turn (O)", TestGame.Screen);
-        }
-    }
-
-    [Fact]
-    public void AWonBoardRefusesClicksAndANewGameStartsClear()
-    {
-        using (new TestGame())
-        {
-            TestGame.Type("Play", "Tile0", "Tile1", "Tile3", "Tile4", "Tile5", "Tile8", "Tile6", "Tile7", "Tile2");
-            TestGame.Type("Tile4");
-            Assert.Equal("O --", Tile(4));
-
-            TestGame.Type("Back", "Play");
-            Assert.Equal(". --", Tile(0));
-            Assert.DoesNotContain("wins", TestGame.Screen);
-            Assert.Contains("Player 1's turn (X)", TestGame.Screen);
         }
     }
 }
